@@ -1,0 +1,10 @@
+namespace RawBaker
+{
+    public enum AdditionalImageType
+    {
+        Default,
+        TIFF,
+        JPEG,
+        PNG
+    }
+}

@@ -1,0 +1,9 @@
+namespace RawBaker
+{
+    public enum CompressionType
+    {
+        Default,
+        Lossless,
+        Uncompressed
+    }
+}
