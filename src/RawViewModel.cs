@@ -16,7 +16,6 @@ namespace RawBaker {
     public class RawViewModel : BaseViewModel {
 
         private readonly NavigationStore _navigationStore;
-        private double _percent;
 
         private ObservableCollection<GridImageItemViewModel> _images;
         public ObservableCollection<GridImageItemViewModel> Images {
@@ -260,7 +259,7 @@ namespace RawBaker {
                     RemoveOriginal = RemoveOriginal
                 };
             }
-            _percent = 100.00 / toConvert.Count;
+            double percent = 100.00 / toConvert.Count;
 
             foreach (var file in toConvert) {
                 if (Cancel)
@@ -274,7 +273,7 @@ namespace RawBaker {
                 }
                 // Each converted file takes one from the remaining daily allowance, saved at once.
                 RawBakerHelper.Limit--;
-                Progress += _percent;
+                Progress += percent;
                 Properties.Settings.Default.lm = RawBakerHelper.Limit;
                 Properties.Settings.Default.Save();
             }
