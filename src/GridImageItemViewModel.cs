@@ -108,13 +108,10 @@ namespace RawBaker
 			this.Images = items;
 			this._deleteImage = DeleteImage;
 			this.RemoveImageCommand = new RelayCommand(new Action(this.RemoveImage));
-			// The handler runs once here, after Images, the handler and the command are set, so it
-			// receives a fully wired entry; its int result is ignored.
-			DeleteImage((GridImageItemViewModel)this);
 		}
 
 		/// <summary>
-		/// The command passes this entry to the same handler used at creation.
+		/// The command passes this entry to the handler given at creation.
 		/// </summary>
 		private void RemoveImage() => this._deleteImage((GridImageItemViewModel)this);
 	}

@@ -26,6 +26,7 @@ namespace RawBaker {
             }
         }
         private double _percent;
+        private readonly ObservableCollection<RawFile> _converted = new ObservableCollection<RawFile>();
 
         private ObservableCollection<LrcatItemViewModel> _items;
         public ObservableCollection<LrcatItemViewModel> Items {
@@ -477,7 +478,7 @@ namespace RawBaker {
 
                     // The slot is reserved before the thread starts. If it were reserved inside
                     // the worker, several threads could start before any of them counted itself.
-                    RawBakerHelper.workingCounter++;
+                    Interlocked.Increment(ref RawBakerHelper.workingCounter);
                     // CompressAsync is async void. The thread only runs until the first await, so
                     // the counters, not the thread, track when the work has finished.
                     Thread thread = new Thread(new ParameterizedThreadStart(CompressAsync));
@@ -500,9 +501,10 @@ namespace RawBaker {
                     Thread.Sleep(700);
                 }
 
-                // The trimmed catalog is written even after a cancel. Any file whose conversion
-                // never ran is still renamed to .dng in the copy.
-                await WriteNewLrcat(items);
+                // The trimmed catalog is written even after a cancel, with only the files that
+                // were converted renamed to .dng in the copy. Workers still running after a cancel
+                // add to _converted on the dispatcher, so the list is copied there.
+                await WriteNewLrcat(Application.Current.Dispatcher.Invoke(() => new ObservableCollection<RawFile>(_converted)));
 
                 Application.Current.Dispatcher.Invoke(() => {
                     Thread.Sleep(1000);
@@ -542,7 +544,7 @@ namespace RawBaker {
                                                             id_local = :id
                                                         ";
                                 // Every row is renamed to dng, matching the DNG output that each
-                                // selected file gets.
+                                // converted file has.
                                 command.Parameters.Add("extension", System.Data.DbType.String).Value = "dng";
                                 command.Parameters.Add("originalFilename", System.Data.DbType.String).Value = item.Name + ".dng";
                                 command.Parameters.Add("id", System.Data.DbType.Int32).Value = item.FileID;
@@ -555,6 +557,7 @@ namespace RawBaker {
                     }
                 } catch (Exception exe) {
                     Console.WriteLine(exe.ToString());
+                    Application.Current.Dispatcher.Invoke(() => RawBakerHelper.ShowBox(Path.GetFileName(_filename), exe.Message));
                 }
             });
         }
@@ -580,15 +583,15 @@ namespace RawBaker {
                 command.CommandText = @"DELETE FROM Adobe_images WHERE rootFile NOT IN (SELECT id_local FROM AgLibraryFile)";
                 await command.ExecuteNonQueryAsync();
             }
-            // If one table is missing, the exception stops this loop, and the tables after it keep
-            // their orphan rows.
-            try {
-                var tables = new string[]{
-                    "Adobe_AdditionalMetadata", "Adobe_imageDevelopSettings", "Adobe_imageProperties ", "Adobe_libraryImageDevelopHistoryStep ",
-                    "AgDevelopAdditionalMetadata ", "AgHarvestedDNGMetadata ", "AgHarvestedExifMetadata ", "AgHarvestedIptcMetadata ",
-                    "AgInternedExifCameraSN", "AgLibraryIPTC", "AgLibraryImportImage ", "AgMetadataSearchIndex ", "AgSourceColorProfileConstants",
-                };
-                foreach (var item in tables) {
+            // If one table is missing, its error is logged, and the tables after it are still
+            // pruned.
+            var tables = new string[]{
+                "Adobe_AdditionalMetadata", "Adobe_imageDevelopSettings", "Adobe_imageProperties ", "Adobe_libraryImageDevelopHistoryStep ",
+                "AgDevelopAdditionalMetadata ", "AgHarvestedDNGMetadata ", "AgHarvestedExifMetadata ", "AgHarvestedIptcMetadata ",
+                "AgInternedExifCameraSN", "AgLibraryIPTC", "AgLibraryImportImage ", "AgMetadataSearchIndex ", "AgSourceColorProfileConstants",
+            };
+            foreach (var item in tables) {
+                try {
                     using (SQLiteCommand command = new SQLiteCommand(connection)) {
                         // Every one of these tables is keyed by an image column, and rows are
                         // removed when their image no longer exists in Adobe_images. Some names
@@ -596,9 +599,9 @@ namespace RawBaker {
                         command.CommandText = $"DELETE FROM {item} WHERE image NOT IN (SELECT id_local FROM Adobe_images)";
                         await command.ExecuteNonQueryAsync();
                     }
+                } catch(Exception e) {
+                    Console.WriteLine(string.Format("Lrcat Delete Error! {0}",e.Message));
                 }
-            } catch(Exception e) {
-                Console.WriteLine(string.Format("Lrcat Delete Error! {0}",e.Data));
             }
         }
 
@@ -636,6 +639,7 @@ namespace RawBaker {
                         // converted file and is saved straight away, so the usage carries over to
                         // later runs.
                         RawBakerHelper.Limit--;
+                        _converted.Add(rawFile);
                         // _percent is 100 / file count; for example, 8 files add 12.5 each. The
                         // increment runs on the dispatcher, so concurrent workers do not lose
                         // updates.
@@ -648,9 +652,8 @@ namespace RawBaker {
                 Console.WriteLine(e.Message);
                 return;
             } finally {
-                // These two updates run on pool threads at the same time, so they must stay
-                // atomic. The plain ++ on workingCounter in DoCompressAsync runs on one thread
-                // only.
+                // These two updates run on pool threads at the same time as the loop in
+                // DoCompressAsync, so they must stay atomic.
                 Interlocked.Decrement(ref RawBakerHelper.workingCounter);
                 Interlocked.Increment(ref RawBakerHelper.processedCounter);
             }

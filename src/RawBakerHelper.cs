@@ -124,11 +124,13 @@ namespace RawBaker
                                 // Columns are read by position, so they must stay in the same
                                 // order as the SELECT list.
                                 int file_id = reader.GetInt32(0);
-                                int folder_id = reader.GetInt32(1);
-                                int root_id = reader.GetInt32(2);
+                                // A file without a folder or root row is printed with those
+                                // columns blank.
+                                int? folder_id = reader.IsDBNull(1) ? (int?)null : reader.GetInt32(1);
+                                int? root_id = reader.IsDBNull(2) ? (int?)null : reader.GetInt32(2);
                                 string file = reader.GetString(3);
-                                string folder = reader.GetString(4);
-                                string root = reader.GetString(5);
+                                string folder = reader.IsDBNull(4) ? "" : reader.GetString(4);
+                                string root = reader.IsDBNull(5) ? "" : reader.GetString(5);
 
                                 Console.WriteLine($"{file_id} {folder_id} {root_id} | {root}{folder}{file}");
                             }
@@ -147,7 +149,7 @@ namespace RawBaker
         /// </summary>
         public static async Task CopyFile(string src, string dst)
         {
-            using (Stream source = File.Open(src, FileMode.Open))
+            using (Stream source = File.OpenRead(src))
             {
                 using (Stream destination = File.Create(dst))
                 {
@@ -211,7 +213,7 @@ namespace RawBaker
         public static async Task<string> Run(string exe, string cmd)
         {
             var output = string.Empty;
-            var p = new Process()
+            using var p = new Process()
             {
                 StartInfo = new ProcessStartInfo()
                 {
@@ -315,7 +317,7 @@ namespace RawBaker
             if (rawFile.Setting.CopyOriginal)
             {
                 var fullPath = Path.Combine(rawFile.Output, rawFile.Folder, rawFile.Name + "." + rawFile.Extention);
-                using (Stream source = File.Open(rawFile.FullPath, FileMode.Open))
+                using (Stream source = File.OpenRead(rawFile.FullPath))
                 {
                     using (Stream destination = File.Create(fullPath))
                     {

@@ -206,10 +206,6 @@ namespace RawBaker {
             });
         }
 
-        /// <summary>
-        /// GridImageItemViewModel also calls this once from its constructor, before the entry is
-        /// in Images, and then Remove finds nothing to remove.
-        /// </summary>
         private int DeleteImage(GridImageItemViewModel item) {
             Images.Remove(item);
             return 0;

@@ -25,7 +25,7 @@ namespace RawBaker.Tests
         }
 
         [Fact]
-        public async Task ReadLrcatFilePrintsOneLinePerFile()
+        public async Task ReadLrcatFilePrintsOneLinePerFileEvenWithoutFolder()
         {
             string catalog = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lrcat");
             using (var db = new SQLiteConnection("Data Source=" + catalog))
@@ -38,7 +38,7 @@ namespace RawBaker.Tests
                     CREATE TABLE AgLibraryFile (id_local INTEGER PRIMARY KEY, folder INTEGER, baseName TEXT, extension TEXT);
                     INSERT INTO AgLibraryRootFolder VALUES (7, '/photos/');
                     INSERT INTO AgLibraryFolder VALUES (3, 7, '2024/');
-                    INSERT INTO AgLibraryFile VALUES (11, 3, 'a', 'nef'), (12, 3, 'b', 'cr2');";
+                    INSERT INTO AgLibraryFile VALUES (11, 3, 'a', 'nef'), (12, 9, 'b', 'cr2'), (13, 3, 'c', 'arw');";
                 command.ExecuteNonQuery();
             }
             SQLiteConnection.ClearAllPools();
@@ -56,7 +56,8 @@ namespace RawBaker.Tests
                 File.Delete(catalog);
             }
 
-            Assert.Equal(new[] { "11 3 7 | /photos/2024/a", "12 3 7 | /photos/2024/b" },
+            // File 12 has no folder row: it is listed with blanks, and the files after it still are.
+            Assert.Equal(new[] { "11 3 7 | /photos/2024/a", "12   | b", "13 3 7 | /photos/2024/c" },
                 output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
         }
     }

@@ -99,7 +99,9 @@ namespace RawBaker.Tests
 
             byte[] original = File.ReadAllBytes(raw.FullPath);
             raw.Setting = new FileSettings { CopyOriginal = true, RemoveOriginal = true };
-            await RawBakerHelper.CopyOriginal(raw);
+            // The source stays open in a reader, as a viewer would hold it; copying only reads it.
+            using (File.OpenRead(raw.FullPath))
+                await RawBakerHelper.CopyOriginal(raw);
             await RawBakerHelper.RemoveOriginal(raw);
             Assert.Equal(original, File.ReadAllBytes(copy));
             Assert.False(File.Exists(raw.FullPath));
