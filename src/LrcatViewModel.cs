@@ -26,7 +26,7 @@ namespace RawBaker {
             }
         }
         private double _percent;
-        private readonly ObservableCollection<RawFile> _converted = new ObservableCollection<RawFile>();
+        private readonly List<RawFile> _converted = new List<RawFile>();
 
         private ObservableCollection<LrcatItemViewModel> _items;
         public ObservableCollection<LrcatItemViewModel> Items {
