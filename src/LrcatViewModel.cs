@@ -176,13 +176,13 @@ namespace RawBaker {
             }
         }
 
-        private Visibility _compressioViewVisibility = Visibility.Collapsed;
+        private Visibility _compressionViewVisibility = Visibility.Collapsed;
         public Visibility CompressionViewVisibility {
-            get => _compressioViewVisibility;
+            get => _compressionViewVisibility;
             set {
-                if (_compressioViewVisibility == value)
+                if (_compressionViewVisibility == value)
                     return;
-                _compressioViewVisibility = value;
+                _compressionViewVisibility = value;
                 OnPropertyChanged();
             }
         }
@@ -553,7 +553,7 @@ namespace RawBaker {
                             }
                         }
 
-                        await DeletFilesFromLrcatAsync(connection);
+                        await DeleteFilesFromLrcatAsync(connection);
                     }
                 } catch (Exception exe) {
                     Console.WriteLine(exe.ToString());
@@ -562,7 +562,7 @@ namespace RawBaker {
             });
         }
 
-        private async Task DeletFilesFromLrcatAsync(SQLiteConnection connection) {
+        private async Task DeleteFilesFromLrcatAsync(SQLiteConnection connection) {
             using (SQLiteCommand command = new SQLiteCommand(connection)) {
                 // Any file still without a dng extension is dropped. Only rows updated in
                 // WriteNewLrcat survive, so unselected folders disappear from the copy.

@@ -6,13 +6,13 @@ namespace RawBaker
     {
         public event Action CurrentViewModelChanged;
 
-        private BaseViewModel _currnetViewModel;
+        private BaseViewModel _currentViewModel;
         public BaseViewModel CurrentViewModel
         {
-            get => _currnetViewModel;
+            get => _currentViewModel;
             set
             {
-                _currnetViewModel = value;
+                _currentViewModel = value;
                 OnCurrentViewModelChanged();
             }
         }
