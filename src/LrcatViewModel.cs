@@ -16,10 +16,10 @@ namespace RawBaker {
         private readonly NavigationStore _navigationStore;
         private readonly string _filename;
         private ObservableCollection<RawFile> _fileList;
-        private ObservableCollection<RawFile> _files {
+        private ObservableCollection<RawFile> Files {
             get => _fileList;
             set {
-                if (Equals(_files, value))
+                if (Equals(Files, value))
                     return;
                 _fileList = value;
                 OnPropertyChanged();
@@ -40,8 +40,8 @@ namespace RawBaker {
         }
 
         /// <summary>
-        /// The English header is shown unless the saved language is Simplified Chinese; line 56 is
-        /// its mirror image.
+        /// The English header is shown unless the saved language is Simplified Chinese;
+        /// ChHeaderVisibility below is its mirror image.
         /// </summary>
         private Visibility _enHeaderVisibility = Properties.Settings.Default.languageCode == "zh-Hans" ? Visibility.Collapsed : Visibility.Visible;
         public Visibility EnHeaderVisibility {
@@ -231,7 +231,7 @@ namespace RawBaker {
         public LrcatViewModel(IEnumerable<string> files, NavigationStore navigationStore) {
             _navigationStore = navigationStore;
             Items = new ObservableCollection<LrcatItemViewModel>();
-            _files = new ObservableCollection<RawFile>();
+            Files = new ObservableCollection<RawFile>();
             // Only the first path is used. An empty sequence makes First throw.
             string file = files.First();
 
@@ -360,22 +360,22 @@ namespace RawBaker {
                             List<RawFile> files = await GetLrcatFiles(item, _filename);
                             if (files != null)
                                 foreach (var file in files)
-                                    _files.Add(file);
+                                    Files.Add(file);
                         });
                     }
-                } catch (Exception exe) {
-                    Console.WriteLine(exe.ToString());
+                } catch (Exception ex) {
+                    Console.WriteLine(ex.ToString());
                 }
             });
         }
         /// <summary>
         /// This returns null on any read error, and the caller skips such folders.
         /// </summary>
-        private async Task<List<RawFile>> GetLrcatFiles(LrcatItemViewModel item, string _filename) {
+        private async Task<List<RawFile>> GetLrcatFiles(LrcatItemViewModel item, string lrcatFile) {
             return await Task.Run(() => {
                 List<RawFile> files = new List<RawFile>();
                 try {
-                    using (var con = new SQLiteConnection("Data Source=" + _filename)) {
+                    using (var con = new SQLiteConnection("Data Source=" + lrcatFile)) {
                         con.Open();
                         SQLiteCommand file_cmd = con.CreateCommand();
                         file_cmd.CommandText = @"
@@ -425,35 +425,35 @@ namespace RawBaker {
                 return;
             }
 
-            ObservableCollection<RawFile> _toConvert = new ObservableCollection<RawFile>();
+            ObservableCollection<RawFile> toConvert = new ObservableCollection<RawFile>();
 
             foreach (var item in Items) {
                 if (item.ItemIsChecked) {
                     // The file list is snapshotted with ToList, because the background loader may
-                    // still be adding files to _files.
-                    foreach (var file in _files.Where(x => x.FolderID == item.FolderLocalID).ToList()) {
-                        _toConvert.Add(file);
+                    // still be adding files to Files.
+                    foreach (var file in Files.Where(x => x.FolderID == item.FolderLocalID).ToList()) {
+                        toConvert.Add(file);
                     }
                 }
             }
 
-            if (_toConvert.Count < 1)
+            if (toConvert.Count < 1)
                 return;
 
             Console.WriteLine("Start Compression Lrcat");
             CompressionViewVisibility = Visibility.Visible;
-            foreach (var item in _toConvert) {
+            foreach (var item in toConvert) {
                 AddFileSettings(item);
             }
 
 
             // The progress step for each finished file, spread evenly so that all files together
             // make 100.
-            _percent = 100.00 / _toConvert.Count;
+            _percent = 100.00 / toConvert.Count;
 
-            Console.WriteLine($"Files To Compress: {_toConvert.Count}");
+            Console.WriteLine($"Files To Compress: {toConvert.Count}");
 
-            await DoCompressAsync(_toConvert);
+            await DoCompressAsync(toConvert);
         }
 
         public async Task DoCompressAsync(ObservableCollection<RawFile> items) {
@@ -555,9 +555,9 @@ namespace RawBaker {
 
                         await DeleteFilesFromLrcatAsync(connection);
                     }
-                } catch (Exception exe) {
-                    Console.WriteLine(exe.ToString());
-                    Application.Current.Dispatcher.Invoke(() => RawBakerHelper.ShowBox(Path.GetFileName(_filename), exe.Message));
+                } catch (Exception ex) {
+                    Console.WriteLine(ex.ToString());
+                    Application.Current.Dispatcher.Invoke(() => RawBakerHelper.ShowBox(Path.GetFileName(_filename), ex.Message));
                 }
             });
         }
