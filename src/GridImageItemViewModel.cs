@@ -39,7 +39,7 @@ namespace RawBaker
 			get => this._file;
 			set
 			{
-				if (object.Equals((object)this._file, (object)value))
+				if (object.Equals(this._file, value))
 					return;
 				this._file = value;
 				this.OnPropertyChanged(nameof(this.File));
@@ -51,7 +51,7 @@ namespace RawBaker
 			get => this._image;
 			set
 			{
-				if (object.Equals((object)this._image, (object)value))
+				if (object.Equals(this._image, value))
 					return;
 				this._image = value;
 				this.OnPropertyChanged(nameof(this.Image));
@@ -70,7 +70,7 @@ namespace RawBaker
 			{
 				// Exact comparison: setting NaN never equals the stored NaN, so it notifies every
 				// time.
-				if ((double)this._imageSize == value)
+				if (this._imageSize == value)
 					return;
 				this._imageSize = value;
 				this.OnPropertyChanged(nameof(this.ImageSize));
@@ -82,7 +82,7 @@ namespace RawBaker
 			get => this._images;
 			set
 			{
-				if (Equals((object)this.Images, (object)value))
+				if (Equals(this.Images, value))
 					return;
 				this._images = value;
 				this.OnPropertyChanged(nameof(this.Images));
@@ -94,7 +94,7 @@ namespace RawBaker
 			get => this._removeImageCommand;
 			set
 			{
-				if (Equals((object)this._removeImageCommand, (object)value))
+				if (Equals(this._removeImageCommand, value))
 					return;
 				this._removeImageCommand = value;
 				this.OnPropertyChanged(nameof(this.RemoveImageCommand));
@@ -107,12 +107,12 @@ namespace RawBaker
 		{
 			this.Images = items;
 			this._deleteImage = DeleteImage;
-			this.RemoveImageCommand = new RelayCommand(new Action(this.RemoveImage));
+			this.RemoveImageCommand = new RelayCommand(this.RemoveImage);
 		}
 
 		/// <summary>
 		/// The command passes this entry to the handler given at creation.
 		/// </summary>
-		private void RemoveImage() => this._deleteImage((GridImageItemViewModel)this);
+		private void RemoveImage() => this._deleteImage(this);
 	}
 }

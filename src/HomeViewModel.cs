@@ -28,7 +28,7 @@ namespace RawBaker
         /// Any stored code other than "zh-Hans" leaves the toggle unchecked, so an unset or unknown
         /// setting shows as English.
         /// </summary>
-        private bool _languageIsChecked = Properties.Settings.Default.languageCode == "zh-Hans" ? true : false;
+        private bool _languageIsChecked = Properties.Settings.Default.languageCode == "zh-Hans";
         public bool LanguageIsChecked
         {
             get => _languageIsChecked;
