@@ -19,7 +19,7 @@ namespace RawBaker
         /// folder, the working folder or PATH.
         /// </summary>
         private static readonly string rawdng = "rawdng.exe";
-        private static readonly string exif = "exiv2.exe";
+        private static readonly string exiv2 = "exiv2.exe";
 
         /// <summary>
         /// Limit never exceeds 30, because CkeckLimitation caps it whatever count is stored.
@@ -259,7 +259,7 @@ namespace RawBaker
                         $"-M\"del Exif.GPSInfo.GPSAltitude\" " +
                         "\"" + fullPath + "\"";
                 Console.WriteLine(cmd);
-                await Run(exif, cmd);
+                await Run(exiv2, cmd);
             }
         }
 
@@ -280,7 +280,7 @@ namespace RawBaker
                         $"-M\"del Xmp.photoshop.DateCreated\" " +
                         "\"" + fullPath + "\"";
                 Console.WriteLine(cmd);
-                await Run(exif, cmd);
+                await Run(exiv2, cmd);
             }
         }
 
@@ -304,7 +304,7 @@ namespace RawBaker
                         $"-M\"del Exif.Image.Copyright\" " +
                         "\"" + fullPath + "\"";
                 Console.WriteLine(cmd);
-                await Run(exif, cmd);
+                await Run(exiv2, cmd);
             }
         }
 
